@@ -131,7 +131,7 @@ namespace Lib
         /// Builds a log entry from an exception; single quotes are removed from the message and
         /// detail. A null exc or detay throws here and is turned into false.
         /// </summary>
-        public static bool Yzdb(SqlConnection con, Exception exc, string form, string islem, string detay)
+        public static bool Yzdb(SqlConnection con, Exception exc, string form, string islem, string detay = "")
         {
             try
             {
