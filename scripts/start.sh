@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Builds and starts the waiter web app on http://127.0.0.1:${WEB_PORT:-8080}/ with what it needs:
-# the SQL Server stand-in (stubs/SqlServer, database run/zalsatix.db made from 002_Lib/Schema.sql),
+# the SQL Server stand-in (stubs/SqlServer, database $SQL_DB or run/zalsatix.db made from 002_Lib/Schema.sql),
 # the Pavo terminal stand-in (stubs/Pavo), fastcgi-mono-server4 with the app and nginx in front of it.
 # Logs and pids go to run/. scripts/stop.sh stops them.
 set -euo pipefail
@@ -17,7 +17,7 @@ dotnet build -v q -nologo "$root/stubs/Pavo/Pavo.csproj" >/dev/null
 dotnet build -v q -nologo "$root/001_ZalsaTix/ZalsaTix.csproj" >/dev/null
 
 if ! up "$sql_port"; then
-  nohup dotnet "$root/stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll" "$sql_port" "$run/zalsatix.db" "$root/002_Lib/Schema.sql" \
+  nohup dotnet "$root/stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll" "$sql_port" "${SQL_DB:-$run/zalsatix.db}" "$root/002_Lib/Schema.sql" \
     >"$run/sqlserver.log" 2>&1 & echo $! >"$run/sqlserver.pid"
   wait_up "$sql_port"
 fi
