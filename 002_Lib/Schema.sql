@@ -74,6 +74,10 @@ CREATE TABLE [dbo].[frDepo] (
     [Ad] NVARCHAR(100) NULL
 )
 GO
+-- Depot 1 is the till (Enums.Depo.Kasa).
+IF NOT EXISTS (SELECT 1 FROM frDepo WHERE Id = 1)
+    INSERT INTO frDepo (Ad) VALUES (N'Kasa')
+GO
 CREATE TABLE [dbo].[frSalon] (
     [Id] INT IDENTITY(1,1) NOT NULL CONSTRAINT [PK_frSalon] PRIMARY KEY,
     [Aktif] BIT NOT NULL DEFAULT 1,

@@ -382,7 +382,7 @@ public sealed class Engine
         if (t[0].Is("ALTER") && t.Count > 4 && t[1].Is("INDEX"))
         {
             int on = t.FindIndex(x => x.Is("ON"));
-            var table = t[on + 1].Is("dbo") ? t[on + 3] : t[on + 1];
+            var table = t[on + 1].Text.Equals("dbo", StringComparison.OrdinalIgnoreCase) ? t[on + 3] : t[on + 1];
             Query($"REINDEX \"{table.Text}\"", pars);
             results.Add(new Result { Affected = -1 });
             return;

@@ -26,6 +26,7 @@ namespace ZalsaTix.Tests
                 Reg.SqlKaydet("SQLPass", "standin");
                 Reg.Kaydet("PavoIp", "127.0.0.1");
                 Reg.Kaydet("PavoSeriNo", "PAV00000001");
+                Reg.KaydetAyar("RestoranModu", true);
                 Reg.TopluOku();
                 Global.DataSource = null;
                 var con = new dbHelper().con();
