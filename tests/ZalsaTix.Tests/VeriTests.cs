@@ -236,6 +236,11 @@ namespace ZalsaTix.Tests
             Sil.Odeme(con, kart);
             Assert.Null(Bilgi.OdemeFisDetayId(con, satir));
             Assert.False(Bilgi.FisDetay(con, satir).Odendi);
+            int hareket = Ekle.frFisDetayHareket(con, new frFisDetayHareket { FisDetayId = satir, EskiMiktar = 2, YeniMiktar = 1 });
+            var h = Liste.FisDetayHareket(con, DateTime.Today).Single(x => x.Id == hareket);
+            Assert.Equal(("Çay", fis.Id, "Sil Masasi", 1m), (h.UrunAd, h.FisId, h.MasaNo, h.YeniMiktar));
+            con.Execute("insert into frSatisLog (UrunId, KullaniciId, Tarih, Aciklama, EskiMiktar, YeniMiktar) values (@Cay, @Garson, @Now, N'Miktar düştü', 2, 1)", new { Ortam.Cay, Ortam.Garson, DateTime.Now });
+            Assert.Equal(("Çay", "Garson", 1m), Liste.SatisLog(con).Select(l => (l.Urun, l.Kullanici, l.YeniMiktar)).First());
             Sil.FisDetayPasif(con, satir);
             Assert.Single(Liste.FisDetay(con, fis.Id, 0, 0, true, false, DateTime.Today, DateTime.Today));
             Sil.FisDetay(con, satir, fis);
