@@ -177,9 +177,45 @@ public static class TSql
 
     static string Lit(string s) => "'" + s.Replace("'", "''") + "'";
 
+    /// <summary>
+    /// SQL Server reads a bare name in the outer ORDER BY as a column of the select list first;
+    /// SQLite may call it ambiguous, so such a name becomes that column's ordinal.
+    /// </summary>
+    static List<Tok> OrderByOrdinals(List<Tok> t)
+    {
+        int sel = t.FindIndex(x => x.Is("SELECT")), from = -1, order = -1, d = 0;
+        if (sel < 0) return t;
+        for (int i = 0; i < t.Count; i++)
+        {
+            if (t[i].IsOp("(")) d++; else if (t[i].IsOp(")")) d--;
+            else if (d == 0 && i > sel && from < 0 && t[i].Is("FROM")) from = i;
+            else if (d == 0 && t[i].Is("ORDER") && i + 1 < t.Count && t[i + 1].Is("BY")) order = i;
+        }
+        if (from < 0 || order < from) return t;
+        var names = SplitArgs(t, sel + 1, from).Select(item =>
+        {
+            if (item.Count > 1 && item[0].Is("TOP")) item = item.Skip(item[1].IsOp("(") ? 4 : 2).ToList();
+            if (item.Count >= 2 && item[^2].Is("AS")) return item[^1].Text;
+            if (item.Count == 1 && item[0].Kind == K.Ident) return item[0].Text;
+            if (item.Count == 3 && item[1].IsOp(".") && item[2].Kind == K.Ident) return item[2].Text;
+            return null;
+        }).ToList();
+        var res = new List<Tok>(t);
+        for (int j = order + 2; j < res.Count; j++)
+        {
+            bool bare = res[j].Kind == K.Ident && (res[j - 1].Is("BY") || res[j - 1].IsOp(","))
+                        && (j + 1 == res.Count || res[j + 1].IsOp(",") || res[j + 1].IsOp(";") || res[j + 1].Is("ASC") || res[j + 1].Is("DESC"));
+            if (!bare) continue;
+            var hits = names.Select((n, k) => (n, k)).Where(x => string.Equals(x.n, res[j].Text, StringComparison.OrdinalIgnoreCase)).ToList();
+            if (hits.Count == 1) res[j] = new Tok(K.Num, (hits[0].k + 1).ToString());
+        }
+        return res;
+    }
+
     /// <summary>Writes one simple statement as SQLite text.</summary>
     public static string Translate(List<Tok> t, Dictionary<string, Routine> funcs)
     {
+        t = OrderByOrdinals(t);
         var sb = new StringBuilder();
         var limits = new Dictionary<int, string>();   // paren depth -> pending LIMIT of that SELECT
         int depth = 0;
