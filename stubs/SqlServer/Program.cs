@@ -45,7 +45,6 @@ sealed class Session
                     case 0x01: Batch(data, w); Send(0x04, w); break;
                     case 0x03: Rpc(data, w); Send(0x04, w); break;
                     case 0x06: w.Done(0xFD, 0x20, 0, 0); Send(0x04, w); break;
-                    case 0x0E: w.Done(0xFD, 0, 0, 0); Send(0x04, w); break;
                     default: return;
                 }
             }

@@ -283,11 +283,8 @@ public static class TSql
             {
                 "ISNULL" when call => "IFNULL",
                 "SCOPE_IDENTITY" when call => "last_insert_rowid",
-                "GETDATE" when call => "strftime('%Y-%m-%d %H:%M:%f','now','localtime')",
-                "LEN" when call => "length",
                 _ => k.Text
             });
-            if (u == "GETDATE" && call) i += 2;
         }
         if (limits.Remove(0, out var last)) sb.Append(" LIMIT ").Append(last);
         return sb.ToString();

@@ -167,7 +167,7 @@ public sealed class TdsReader
             case 0x3B: return (double)BitConverter.ToSingle(Take(4));
             case 0x3E: return BitConverter.ToDouble(Take(8));
             case 0x3D: return Date8(Take(8));
-            case 0x26: case 0x68: case 0x6D: case 0x6E: case 0x6F: case 0x24:
+            case 0x26: case 0x68: case 0x6D: case 0x6F:
             {
                 B(); int len = B(); if (len == 0) return null;
                 var b = Take(len);
@@ -176,9 +176,7 @@ public sealed class TdsReader
                     0x26 => len switch { 1 => b[0], 2 => BitConverter.ToInt16(b), 4 => BitConverter.ToInt32(b), _ => BitConverter.ToInt64(b) },
                     0x68 => (long)b[0],
                     0x6D => len == 4 ? BitConverter.ToSingle(b) : BitConverter.ToDouble(b),
-                    0x6E => len == 4 ? BitConverter.ToInt32(b) / 10000.0 : (((long)BitConverter.ToInt32(b, 0) << 32) | BitConverter.ToUInt32(b, 4)) / 10000.0,
-                    0x6F => len == 8 ? Date8(b) : TSql.Canon(new DateTime(1900, 1, 1).AddDays(BitConverter.ToUInt16(b, 0)).AddMinutes(BitConverter.ToUInt16(b, 2))),
-                    _ => new Guid(b).ToString()
+                    _ => len == 8 ? Date8(b) : TSql.Canon(new DateTime(1900, 1, 1).AddDays(BitConverter.ToUInt16(b, 0)).AddMinutes(BitConverter.ToUInt16(b, 2)))
                 };
             }
             case 0x6A: case 0x6C:
@@ -187,23 +185,6 @@ public sealed class TdsReader
                 bool pos = B() == 1; var mag = new BigInteger(Take(len - 1), isUnsigned: true);
                 double v = (double)mag / Math.Pow(10, scale);
                 return pos ? v : -v;
-            }
-            case 0x28:
-            {
-                int len = B(); if (len == 0) return null;
-                return TSql.Canon(DateTime.MinValue.AddDays(Int24(Take(3))));
-            }
-            case 0x29: case 0x2A: case 0x2B:
-            {
-                int scale = B(); int len = B(); if (len == 0) return null;
-                int timeLen = scale <= 2 ? 3 : scale <= 4 ? 4 : 5;
-                var tb = Take(timeLen); long units = 0;
-                for (int i = timeLen - 1; i >= 0; i--) units = (units << 8) | tb[i];
-                var time = TimeSpan.FromTicks(units * (long)Math.Pow(10, 7 - scale));
-                if (type == 0x29) return time.ToString();
-                var date = DateTime.MinValue.AddDays(Int24(Take(3))).Add(time);
-                if (type == 0x2B) Take(2);
-                return TSql.Canon(date);
             }
             case 0xA7: case 0xAF: case 0xE7: case 0xEF:
             {
@@ -231,8 +212,6 @@ public sealed class TdsReader
         while (true) { int n = BitConverter.ToInt32(d, Pos); Pos += 4; if (n == 0) break; ms.Write(Take(n)); }
         return ms.ToArray();
     }
-
-    static int Int24(byte[] b) => b[0] | (b[1] << 8) | (b[2] << 16);
 
     static string Date8(byte[] b)
     {
