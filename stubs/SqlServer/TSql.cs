@@ -421,12 +421,6 @@ public sealed class Engine
             return;
         }
         if (t[0].Is("BACKUP")) { Backup(t, pars); results.Add(new Result { Affected = -1 }); return; }
-        if (t[0].Is("EXEC") || t[0].Is("EXECUTE"))
-        {
-            var args = new Dictionary<string, object>(pars);
-            results.AddRange(RunProc(t[1].Text, args));
-            return;
-        }
         results.Add(Query(TSql.Translate(t, Routines), pars));
     }
 

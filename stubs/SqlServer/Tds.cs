@@ -159,14 +159,6 @@ public sealed class TdsReader
         switch (type)
         {
             case 0x1F: return null;
-            case 0x30: return (long)B();
-            case 0x32: return (long)B();
-            case 0x34: return (long)BitConverter.ToInt16(Take(2));
-            case 0x38: return (long)BitConverter.ToInt32(Take(4));
-            case 0x7F: return BitConverter.ToInt64(Take(8));
-            case 0x3B: return (double)BitConverter.ToSingle(Take(4));
-            case 0x3E: return BitConverter.ToDouble(Take(8));
-            case 0x3D: return Date8(Take(8));
             case 0x26: case 0x68: case 0x6D: case 0x6F:
             {
                 B(); int len = B(); if (len == 0) return null;
