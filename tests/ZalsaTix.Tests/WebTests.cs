@@ -80,7 +80,9 @@ namespace ZalsaTix.Tests
             Assert.Equal("false", Post("Bs/SepetGuncelle", ("Id", 2), ("Miktar", 3)));
             Assert.Equal("true", Post("Bs/SepetGuncelle", ("Id", 1), ("Miktar", 0)));
             Assert.Equal("1", Post("Bs/SepetAdetOgren"));
-            Assert.DoesNotContain("Çay", Get("Bs/SepetGetir"));
+            sepet = Get("Bs/SepetGetir");
+            Assert.DoesNotContain("Çay", sepet);
+            Assert.Contains("120.00", sepet);
         }
 
         [Fact]

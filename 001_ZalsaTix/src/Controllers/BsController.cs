@@ -115,6 +115,7 @@ namespace ZalsaTix.Controllers
 
                 Lib.Sepet KayitSepet = Liste.Where(u => u.Id == Id).FirstOrDefault();
                 KayitSepet.Miktar = Miktar ;
+                KayitSepet.Tutar = KayitSepet.Miktar * KayitSepet.Fiyat;
                 if (KayitSepet.Miktar <= 0)
                 {
                     Liste.Remove(KayitSepet);
