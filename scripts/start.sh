@@ -26,8 +26,8 @@ if ! up 4568; then
   wait_up 4568
 fi
 if ! up "$fcgi_port"; then
-  (cd "$root/001_ZalsaTix/src" && nohup fastcgi-mono-server4 /applications=/:"$root/001_ZalsaTix/src" \
-    /socket=tcp:127.0.0.1:"$fcgi_port" >"$run/fastcgi.log" 2>&1 & echo $! >"$run/fastcgi.pid")
+  (cd "$root/001_ZalsaTix/src" && exec nohup fastcgi-mono-server4 /applications=/:"$root/001_ZalsaTix/src" \
+    /socket=tcp:127.0.0.1:"$fcgi_port") >"$run/fastcgi.log" 2>&1 & echo $! >"$run/fastcgi.pid"
   wait_up "$fcgi_port"
 fi
 if ! up "$web_port"; then

@@ -4,5 +4,4 @@ run="$(cd "$(dirname "$0")/.." && pwd)/run"
 for p in nginx fastcgi pavo sqlserver; do
   [ -f "$run/$p.pid" ] && kill "$(cat "$run/$p.pid")" 2>/dev/null; rm -f "$run/$p.pid"
 done
-pkill -f fastcgi-mono-server4 2>/dev/null || true
 exit 0
