@@ -9,10 +9,10 @@ namespace ZalsaTix
     {
         public SqlConnection con()
         {
-            SqlConnectionStringBuilder csb = new SqlConnectionStringBuilder();
             string a = ConfigurationManager.ConnectionStrings["con"].ConnectionString; 
+            SqlConnectionStringBuilder csb = new SqlConnectionStringBuilder(a);
             csb.ConnectTimeout = 60;
-            return new SqlConnection(a);
+            return new SqlConnection(csb.ToString());
         }
     }
 }

@@ -208,8 +208,8 @@ namespace Lib
         {
             try
             {
-                string sql = "select * from frKullanici where Aktif = 1 and Parola = @Parola";
-                frKullanici d = con.Query<frKullanici>(sql, new { Parola = parola }).FirstOrDefault();
+                string sql = "select * from frKullanici where Aktif = 1";
+                frKullanici d = con.Query<frKullanici>(sql).FirstOrDefault(u => Genel.ParolaDogru(parola, u.Parola));
                 return d;
 
             }

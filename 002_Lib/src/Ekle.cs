@@ -429,7 +429,7 @@ namespace Lib
                                       ,[Acilisekran] = {3}
                                       ,[Tip] = {4}
                                       ,[Parola] = {5}
-                                     WHERE Id = {6}", Format.Str(Ad), Format.Bit(Aktif), PrimYuzde, Format.Str(AcilisEkran), Tip, Format.Str(Parola), Id);
+                                     WHERE Id = {6}", Format.Str(Ad), Format.Bit(Aktif), PrimYuzde, Format.Str(AcilisEkran), Tip, Format.Str(Genel.ParolaOzet(Parola)), Id);
                     con.Execute(sorguTxt);
                     Sonuc = Id;
                 }
@@ -449,7 +449,7 @@ namespace Lib
                                    ,{3}
                                    ,{4}
                                    ,{5}
-                                   ) select SCOPE_IDENTITY()", Format.Str(Ad), Format.Bit(Aktif), PrimYuzde, Format.Str(AcilisEkran), Tip, Format.Str(Parola));
+                                   ) select SCOPE_IDENTITY()", Format.Str(Ad), Format.Bit(Aktif), PrimYuzde, Format.Str(AcilisEkran), Tip, Format.Str(Genel.ParolaOzet(Parola)));
                     Sonuc = con.Query<int>(Sorgu).FirstOrDefault();
                 }                
             }

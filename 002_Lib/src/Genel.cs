@@ -7,6 +7,7 @@ using System.Threading;
 using System.Management;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using System.Security.Cryptography;
 using Dapper;
 using System.Data.SqlClient;
 
@@ -456,6 +457,37 @@ namespace Lib
                 dbHelper db = new dbHelper();
                 Log.Yzdb(db.con(), err, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name, System.Reflection.MethodBase.GetCurrentMethod().Name);
                 return "";
+            }
+        }
+        /// <summary>
+        /// The stored form of a user's password: a random salt and its PBKDF2 hash, "salt:hash" in
+        /// Base64. ParolaDogru checks a typed password against it.
+        /// </summary>
+        public static string ParolaOzet(string parola)
+        {
+            byte[] tuz = new byte[8];
+            using (RandomNumberGenerator rng = RandomNumberGenerator.Create())
+            {
+                rng.GetBytes(tuz);
+            }
+            return ParolaOzet(parola, tuz);
+        }
+        private static string ParolaOzet(string parola, byte[] tuz)
+        {
+            using (Rfc2898DeriveBytes pbkdf2 = new Rfc2898DeriveBytes(parola ?? "", tuz, 10000))
+            {
+                return Convert.ToBase64String(tuz) + ":" + Convert.ToBase64String(pbkdf2.GetBytes(20));
+            }
+        }
+        public static bool ParolaDogru(string parola, string ozet)
+        {
+            try
+            {
+                return ozet == ParolaOzet(parola, Convert.FromBase64String(ozet.Split(':')[0]));
+            }
+            catch (Exception)
+            {
+                return false;
             }
         }
     }

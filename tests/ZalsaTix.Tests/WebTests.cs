@@ -18,6 +18,8 @@ namespace ZalsaTix.Tests
         string Get(string yol) => WebUtility.HtmlDecode(web.GetStringAsync(Kok + yol).Result);
         string Post(string yol, params (string, object)[] veri) =>
             web.PostAsync(Kok + yol, new FormUrlEncodedContent(veri.Select(v => new KeyValuePair<string, string>(v.Item1, v.Item2.ToString())))).Result.Content.ReadAsStringAsync().Result;
+        string Giris() => Post("Login/LoginOnay", ("Sifre", "1234"));
+        string Yonlenir(string yol) => web.GetAsync(Kok + yol).Result.Headers.Location?.OriginalString;
 
         [Fact]
         public void TekGarsonVarkenOtomatikGirer_IkiGarsondaGirisSayfasi()
@@ -40,11 +42,16 @@ namespace ZalsaTix.Tests
         {
             Assert.Equal("{\"Item1\":true,\"Item2\":" + Ortam.Garson + "}", Post("Login/LoginOnay", ("Sifre", "1234")));
             Assert.Equal("false", Post("Login/LoginOnay", ("Sifre", "yanlis")));
+            Assert.NotEqual("1234", Bilgi.Kullanici(con, Ortam.Garson).Parola);
         }
 
         [Fact]
         public void GarsonEkrani_SalonlarMasalarVeUrunler()
         {
+            Assert.Equal("/", Yonlenir("Bs/Index?t=" + Ortam.Garson));
+            Assert.Equal("/", Yonlenir("Bs/GetirSalon"));
+            Giris();
+            Assert.Equal("/", Yonlenir("Bs/Index?t=" + (Ortam.Garson + 1)));
             Assert.Contains("id=\"salonlar\"", Get("Bs/Index?t=" + Ortam.Garson));
             Assert.Contains("Bahçe", Get("Bs/GetirSalon"));
             string masalar = Get("Bs/GetirMasa?SalonId=-1");
@@ -67,7 +74,7 @@ namespace ZalsaTix.Tests
         [Fact]
         public void SepetMasaSecilmedenReddedilir_SonraEklenirGuncellenirGosterilir()
         {
-            Get("Bs/Index?t=" + Ortam.Garson);
+            Giris();
             Assert.Equal("", Post("Bs/SepetEkle", ("UrunId", Ortam.Cay), ("Miktar", 1)));
             Get("Bs/GetirMasaIcerik?MasaId=" + Ortam.Masa2);
             Assert.Equal("1", Post("Bs/SepetEkle", ("UrunId", Ortam.Cay), ("Miktar", 2)));
@@ -88,8 +95,8 @@ namespace ZalsaTix.Tests
         [Fact]
         public void SepetMasayaGonderilir_FisAcilirStokDuserSepetBosalir()
         {
+            Giris();
             Assert.Equal("0", Post("Bs/SepetGonder", ("MasaId", Ortam.Masa1)));
-            Get("Bs/Index?t=" + Ortam.Garson);
             Get("Bs/GetirMasaIcerik?MasaId=" + Ortam.Masa1);
             Post("Bs/SepetEkle", ("UrunId", Ortam.Kahve), ("Miktar", 3));
             Assert.Equal("0", Post("Bs/SepetGonder", ("MasaId", 0)));
@@ -115,7 +122,7 @@ namespace ZalsaTix.Tests
         [Fact]
         public void HesapIstenir_Tip18FisYazdirilacaklardaGorunur()
         {
-            Get("Bs/Index?t=" + Ortam.Garson);
+            Giris();
             Assert.Equal("false", Post("Bs/MasaAdisyonYazdir", ("MasaId", 0)));
             Assert.Equal("true", Post("Bs/MasaAdisyonYazdir", ("MasaId", Ortam.Masa2)));
             var adisyon = Liste.YazdirMasaAdisyon(con).Last();

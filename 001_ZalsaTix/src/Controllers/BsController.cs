@@ -14,11 +14,20 @@ namespace ZalsaTix.Controllers
         dbHelper db = new dbHelper();
         // GET: Bs
 
+        // Every action needs the user that LoginController put in the session.
+        protected override void OnAuthorization(AuthorizationContext filterContext)
+        {
+            if (OgrenAktifKullanici() == 0)
+            {
+                filterContext.Result = RedirectToAction("Index", "Login");
+            }
+        }
+
         public ActionResult Index(int t)
         {
-            if (t > 0)
+            if (t != OgrenAktifKullanici())
             {
-                Session["AktifKullaniciId"] = t;
+                return RedirectToAction("Index", "Login");
             }
 
             return View();
@@ -269,6 +278,10 @@ namespace ZalsaTix.Controllers
 
 
                 MasaFisId = Masa.MasaFisi.Id;
+                if (MasaFisId == 0)
+                {
+                    return Json(false);
+                }
 
                 foreach (Lib.Sepet item in Liste)
                 {
@@ -321,7 +334,7 @@ namespace ZalsaTix.Controllers
                 int frAdisyonFisId = Lib.Ekle.Fis(db.con(), KayitFis);
 
 
-                return Json(true);
+                return Json(frAdisyonFisId > 0);
             }
 
             catch (Exception ex)

@@ -37,7 +37,7 @@ namespace ZalsaTix.Controllers
 
                 kul = kul.Where(u => u.Tip == 3).ToList();
 
-                frKullanici temp = kul.Find(u => u.Parola == Sifre);
+                frKullanici temp = kul.Find(u => Genel.ParolaDogru(Sifre, u.Parola));
                 if (temp == null || temp.Id == 0)
                 {
                     return Json(false);
