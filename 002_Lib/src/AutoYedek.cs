@@ -27,9 +27,11 @@ namespace Lib
                     return "";
                 }
 
-                // The return value is ignored, so a failed backup still leads to zipping a folder
-                // that may be empty.
-                Yedekle(klasoryolu, dbHelper.con(90));
+                // A failed backup stops here, before an empty folder is zipped.
+                if (Yedekle(klasoryolu, dbHelper.con(90)) != "Yedek Alındı")
+                {
+                    return "";
+                }
 
                 string ziplenenyol = Ziple(klasoryolu);
                 if (ziplenenyol == "")
@@ -121,8 +123,8 @@ namespace Lib
         }
 
         /// <summary>
-        /// Keeps at most 15 files in the backup root, deleting from the start of the listing order.
-        /// Directory listing order is not guaranteed to be by date. Folders are not counted.
+        /// Keeps at most 15 files in the backup root, deleting the oldest first; the archive names
+        /// are their timestamps, so name order is date order. Folders are not counted.
         /// </summary>
         public static bool FazlalariSil()
         {
@@ -130,7 +132,7 @@ namespace Lib
             {
                 string path = "C:\\VelroZoYedek";
                 DirectoryInfo directoryInfo = new DirectoryInfo(path);
-                var toDelete = directoryInfo.GetFiles();
+                var toDelete = directoryInfo.GetFiles().OrderBy(f => f.Name).ToArray();
                 int sayi = toDelete.Length;
                 for (int i = 0; i < toDelete.Length; i++)
                 {
@@ -139,10 +141,8 @@ namespace Lib
                         string dosyaAdi = toDelete[i].Name;
                         System.IO.File.Delete(path + "\\" + dosyaAdi);
                     }
-                    // The list is read again after each pass while i still goes up, so some
-                    // entries are skipped, and a later run trims further.
-                    toDelete = directoryInfo.GetFiles();
-                    sayi = toDelete.Length;
+                    // Only the count is read again; the oldest-first list stays as it was.
+                    sayi = directoryInfo.GetFiles().Length;
                 }
                 return true;
             }

@@ -15,12 +15,13 @@ namespace Lib
             {
                 string sql = $@"select * from frOdeme Where FisId = {FisId}";
                 frOdeme d = con.Query<frOdeme>(sql).FirstOrDefault();
-                return d.OdemeTipiId;
+                return d?.OdemeTipiId ?? 0;
 
             }
 
             catch (Exception ex)
             {
+                Log.Yzdb(con, ex, MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name, "");
                 return 0;
             }
         }
@@ -109,7 +110,7 @@ namespace Lib
                 {
                     
                     if (plu)
-                        mi = 220000000011;
+                        mi = 270000000011;
                     else
                         mi = 200000000011;
 

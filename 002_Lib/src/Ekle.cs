@@ -167,11 +167,13 @@ namespace Lib
                 {
                     string Sorgu = string.Format(@"INSERT INTO [frKategori]
                                    ([Ad]
-                                   ,[Aktif])
+                                   ,[Aktif]
+                                   ,[SiraNo])
                              VALUES
                                    ({0}
                                    ,{1}
-                                   ) select SCOPE_IDENTITY()", Format.Str(Ad), 1);
+                                   ,{2}
+                                   ) select SCOPE_IDENTITY()", Format.Str(Ad), 1, SiraNo);
                     Sonuc = con.Query<int>(Sorgu).FirstOrDefault();
                 }
             }
@@ -264,11 +266,13 @@ namespace Lib
                 {
                     string Sorgu = string.Format(@"INSERT INTO [frSalon]
                                    ([Ad]
-                                   ,[Aktif])
+                                   ,[Aktif]
+                                   ,[SiraNo])
                              VALUES
                                    ({0}
                                    ,{1}
-                                   ) select SCOPE_IDENTITY()", Format.Str(Ad), 1);
+                                   ,{2}
+                                   ) select SCOPE_IDENTITY()", Format.Str(Ad), 1, SiraNo);
                     Sonuc = con.Query<int>(Sorgu).FirstOrDefault();
                 }
             }
@@ -301,12 +305,14 @@ namespace Lib
                     string Sorgu = string.Format(@"INSERT INTO [frMasa]
                                    ([Ad]
                                    ,[SalonId]
-                                   ,[Aktif])
+                                   ,[Aktif]
+                                   ,[SiraNo])
                              VALUES
                                    ({0}
                                    ,{1}
                                    ,{2}
-                                   ) select SCOPE_IDENTITY()", Format.Str(Ad), SalonId, 1);
+                                   ,{3}
+                                   ) select SCOPE_IDENTITY()", Format.Str(Ad), SalonId, 1, SiraNo);
                     Sonuc = con.Query<int>(Sorgu).FirstOrDefault();
                 }
             }
@@ -372,10 +378,12 @@ namespace Lib
                 {
                     string Sorgu = @"INSERT INTO [frYazici]
                                    ([Ad]
+                                   ,[Yol]
                                    ,[Aktif])
                              VALUES
                                    (" + Format.Str(Ad) + @"
-                                   ," + Format.Bit(true) + @"
+                                   ," + Format.Str(Yol) + @"
+                                   ," + Format.Bit(Aktif) + @"
                                     )select SCOPE_IDENTITY()";
                     Sonuc = con.Query<int>(Sorgu).FirstOrDefault();
                 }
@@ -540,7 +548,7 @@ namespace Lib
                                    ,{15}
                                    ) select SCOPE_IDENTITY()", Format.Str(t.Ad), Format.Bit(t.Aktif), t.KategoriId, Format.Bit(t.Dokunmatik),
                                                         Format.Bit(t.Tartim), Format.Dec(t.AlisFiyat), Format.Dec(t.SatisFiyat), Format.Dec(t.SatisFiyat2), Format.Str(t.Barkod),
-                                                        t.KdvOrani, t.PluNo, t.Minimal, t.YaziciId, Format.Bit(true), Format.Str(t.Aciklama),t.SiraNo);
+                                                        t.KdvOrani, t.PluNo, t.Minimal, t.YaziciId, Format.Bit(t.Qr), Format.Str(t.Aciklama),t.SiraNo);
                     Sonuc = con.Query<int>(Sorgu).FirstOrDefault();
                 }
                 if(t.Id > 0)

@@ -141,7 +141,7 @@ namespace Lib
         {
             try
             {
-                var pingSender = new Ping();
+                using var pingSender = new Ping();
                 var reply = pingSender.Send("www.google.com", 1000);
                 return reply.Status == IPStatus.Success;
 
@@ -198,7 +198,7 @@ namespace Lib
 
                 foreach (NetworkInterface nic in NetworkInterface.GetAllNetworkInterfaces())
                 {
-                    if (nic.OperationalStatus == OperationalStatus.Up)
+                    if (nic.OperationalStatus == OperationalStatus.Up && nic.GetPhysicalAddress().ToString() != "")
                     {
                         macAddresses = nic.GetPhysicalAddress().ToString();
                         break;
@@ -414,7 +414,7 @@ namespace Lib
         {
             try
             {
-                long Barkod = Convert.ToInt64(BarkodNo);
+                string Barkod = Convert.ToInt64(BarkodNo).ToString("D" + BarkodNo.Length);
 
                 string sola = Barkod.ToString().Substring(0, 1);
                 string sag = Barkod.ToString().Substring(2, 1);

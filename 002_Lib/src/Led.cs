@@ -4,17 +4,20 @@ using System.IO.Ports;
 namespace Lib
 {
     /// <summary>
-    /// The port name is read once from Ayar.SatirLedPort, when the class is first used. Changing
-    /// the setting later does not move the port.
+    /// Each write opens the port named by Ayar.SatirLedPort at 2400 baud and closes it afterwards.
     /// </summary>
     public class Led
     {
-        public static SerialPort ledPort = new SerialPort(Ayar.SatirLedPort);
+        public static SerialPort ledPort = new SerialPort();
 
         public static bool Temizle()
         {
             try
             {
+                Kapat();
+                ledPort.PortName = Ayar.SatirLedPort;
+                ledPort.BaudRate = 2400;
+                ledPort.Open();
                 ledPort.Write(new byte[] { 27 }, 0, 1);
                 ledPort.Write(new byte[] { 81 }, 0, 1);
                 ledPort.Write(new byte[] { 65 }, 0, 1);
@@ -36,10 +39,12 @@ namespace Lib
                 ledPort.Write(new byte[] { 32 }, 0, 1);
                 ledPort.Write(new byte[] { 13 }, 0, 1);
 
+                Kapat();
                 return true;
             }
             catch (Exception err1)
             {
+                Kapat();
             Log.YazTxt(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name + " " + System.Reflection.MethodBase.GetCurrentMethod().Name + " " + err1.Message.ToString());
                 return false;
             }
@@ -69,6 +74,7 @@ namespace Lib
                 // Closing first makes sure the baud rate is set on a closed port before it is
                 // opened again.
                 Kapat();
+                ledPort.PortName = Ayar.SatirLedPort;
                 ledPort.BaudRate = 2400;
                 ledPort.Open();
                 Char[] chars = metin.ToCharArray();
@@ -88,6 +94,7 @@ namespace Lib
             }
             catch (Exception err1)
             {
+                Kapat();
 
 
                 Log.YazTxt("led - " + err1.Message.ToString());
@@ -99,15 +106,21 @@ namespace Lib
         {
             try
             {
+                Kapat();
+                ledPort.PortName = Ayar.SatirLedPort;
+                ledPort.BaudRate = 2400;
+                ledPort.Open();
                 ledPort.Write(new byte[] { 12 }, 0, 1);
                 ledPort.Write(new byte[] { 27 }, 0, 1);
                 ledPort.Write(new byte[] { 115 }, 0, 1);
                 ledPort.Write(new byte[] { 50 }, 0, 1);
 
+                Kapat();
                 return true;
             }
             catch (Exception err1)
             {
+                Kapat();
             Log.YazTxt(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name + " " + System.Reflection.MethodBase.GetCurrentMethod().Name + " " + err1.Message.ToString());
                 return false;
             }
@@ -117,14 +130,20 @@ namespace Lib
         {
             try
             {
+                Kapat();
+                ledPort.PortName = Ayar.SatirLedPort;
+                ledPort.BaudRate = 2400;
+                ledPort.Open();
                 ledPort.Write(new byte[] { 27 }, 0, 1);
                 ledPort.Write(new byte[] { 115 }, 0, 1);
                 ledPort.Write(new byte[] { 48 }, 0, 1);
 
+                Kapat();
                 return true;
             }
             catch (Exception err1)
             {
+                Kapat();
             Log.YazTxt(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name + " " + System.Reflection.MethodBase.GetCurrentMethod().Name + " " + err1.Message.ToString());
                 return false;
             }

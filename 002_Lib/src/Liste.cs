@@ -382,7 +382,7 @@ namespace Lib
                                 WHERE f.Aktif = 1
                                 AND F.TİP=16
                                 AND fd.YazdirmaServisi=" + Format.Bit(true) + @"
-                                AND (f.Tarih IS NULL OR f.Tarih < '1900-01-01')
+                                AND (f.Tarih IS NULL OR f.Tarih <= '1900-01-01')
                                 AND u.YaziciId > 0
                                 AND (
                                     fd.YazdirildiTarih IS NULL 
@@ -774,7 +774,7 @@ namespace Lib
         {
             try
             {
-                string s = "select u.Id, u.Ad,u.KategoriId,u.SatisFiyat,u.Barkod,\r\n                              isnull((k.Ad),'') as Kategori \r\n                              from frUrun u\r\n                              left join frKategori k on k.Id = u.KategoriId\r\n                              Where u.Aktif=1 and u.Ad like @kelime or u.Barkod like @kelime";
+                string s = "select u.Id, u.Ad,u.KategoriId,u.SatisFiyat,u.Barkod,\r\n                              isnull((k.Ad),'') as Kategori \r\n                              from frUrun u\r\n                              left join frKategori k on k.Id = u.KategoriId\r\n                              Where u.Aktif=1 and (u.Ad like @kelime or u.Barkod like @kelime)";
                 // The search word is wrapped in % so it matches anywhere in the name or barcode.
                 return con.Query<frUrun>(s, new { kelime = "%" + kelime + "%" }).ToList();
             }
@@ -1040,6 +1040,7 @@ namespace Lib
                                     f.Aktif = 1
                                     AND f.Tip IN (1,4,16,17)
                                     AND fd.UrunId > 0
+                                    AND (@KasiyerId = 0 OR f.KullaniciId = @KasiyerId)
                                     AND (
                                         ISNULL(f.Tarih, '1900-01-01') <> '1900-01-01' 
                                         OR ISNULL(f.AcilisTarih, '1900-01-01') <> '1900-01-01'
@@ -1057,7 +1058,7 @@ namespace Lib
                                 ORDER BY 
                                     u.Ad;";
 
-                return con.Query<UrunSatisGroup>(sql1).ToList();
+                return con.Query<UrunSatisGroup>(sql1, new { KasiyerId }).ToList();
             }
             catch (Exception ex)
             {
@@ -1203,9 +1204,9 @@ namespace Lib
                             fis.Detaylar = new List<frFisDetay>();
                         }
 
-                        // Discount lines are stored as detail rows with UrunId -1. Their Fiyat is
-                        // summed directly, without Miktar, to get the discount amount.
-                        fis.IskontoTutar = fis.Detaylar.Where(u => u.UrunId == -1).Sum(u => u.Fiyat);
+                        // Discount lines are stored as detail rows with UrunId -1. The Fiyat of the
+                        // active ones is summed directly, without Miktar, to get the discount amount.
+                        fis.IskontoTutar = fis.Detaylar.Where(u => u.UrunId == -1 && u.Aktif).Sum(u => u.Fiyat);
 
                         // Discount rows may carry a negative price. The sign is flipped so the
                         // subtraction in KalanTutar always reduces the balance. Example: -5
@@ -1352,6 +1353,10 @@ namespace Lib
                     {
                         sqlaktif = " Where o.Aktif=1";
                     }
+                }
+                else if (FisId == 0)
+                {
+                    sqlaktif = " Where 1=1";
                 }
 
                 if (FisTip > 0)

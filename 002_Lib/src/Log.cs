@@ -143,10 +143,7 @@ namespace Lib
                     Kullanici = Global.AktifKullaniciId,
                     Detay = detay.Replace("'", ""),
                 };
-                // The return value of LogYazDb is ignored, so this returns true even when the
-                // insert affected no rows or failed inside LogYazDb.
-                LogYazDb(con, log);
-                return true;
+                return LogYazDb(con, log);
             }
             catch (Exception)
             { return false; }

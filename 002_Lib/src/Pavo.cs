@@ -87,9 +87,8 @@ namespace Lib
 					if (mDetay.UrunId < 1 ||
 						mDetay.Fiyat == 0) continue;
 
-					// TaxGroupCode is only set for VAT rates 0, 1 and 10; a line with any other
-					// rate keeps the code of the previous line, or an empty code if it is the
-					// first.
+					// Each line takes the code of its own VAT rate: KDV1, KDV10, KDV20 and so on.
+					TaxGroupCode = "KDV" + mDetay.KdvYuzde;
 					if(mDetay.KdvYuzde == 0) TaxGroupCode = "805"; // kdv exempt
 					if(mDetay.KdvYuzde == 1) TaxGroupCode = "KDV1"; // KDV %1
 					if(mDetay.KdvYuzde == 10) TaxGroupCode = "KDV10"; // KDV %10
@@ -316,9 +315,9 @@ namespace Lib
 
 				return "Hata";
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
-
+				Log.YazTxt("Pavo Pair - " + ex.Message);
 			}
 
 			return "";

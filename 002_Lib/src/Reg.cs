@@ -171,18 +171,18 @@ namespace Lib
         {
             try
             {
-                string[] value = (string[])RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server").GetValue("InstalledInstances");
+                string[] value = (string[])RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server")?.GetValue("InstalledInstances");
                 if (value != null && value.Count() > 0)
                     return value.FirstOrDefault();
 
-                string[] valueVisual = (string[])Registry.LocalMachine.OpenSubKey("SOFTWARE").OpenSubKey("Microsoft").OpenSubKey("Microsoft SQL Server").GetValue("InstalledInstances");
+                string[] valueVisual = (string[])Registry.LocalMachine.OpenSubKey("SOFTWARE")?.OpenSubKey("Microsoft")?.OpenSubKey("Microsoft SQL Server")?.GetValue("InstalledInstances");
                 if (valueVisual != null && valueVisual.Count() > 0)
                     return valueVisual.FirstOrDefault();
 
                 // Convert.ToString on a string[] gives the type name, not an instance. So this
                 // branch only returns something non-empty when the value exists, and the casts
                 // above have already handled that case.
-                string kf = Convert.ToString(Registry.LocalMachine.OpenSubKey("SOFTWARE").OpenSubKey("Microsoft").OpenSubKey("Microsoft SQL Server").GetValue("InstalledInstances"));
+                string kf = Convert.ToString(Registry.LocalMachine.OpenSubKey("SOFTWARE")?.OpenSubKey("Microsoft")?.OpenSubKey("Microsoft SQL Server")?.GetValue("InstalledInstances"));
                 if (!string.IsNullOrEmpty(kf))
                     return kf;
                 else

@@ -28,9 +28,8 @@ namespace Lib
                     Ekle.SilinenStokHesapla(con, fis, fd.UrunId);
                 }
                 string sorgu = string.Format("Delete frFis Where Id = {0}", FisId);
-                // A DELETE returns no result set, so this value is normally 0. The return value of
-                // Fis does not reflect the number of rows removed.
-                int deger = con.Query<int>(sorgu).FirstOrDefault();
+                // The number of receipt rows removed.
+                int deger = con.Execute(sorgu);
 
                 string sorgu2 = string.Format("Delete frFisDetay Where FisId = {0}", FisId);
                 int deger2 = con.Query<int>(sorgu2).FirstOrDefault();

@@ -7,8 +7,8 @@ namespace Lib
     public class SunucuGenel
     {
         /// <summary>
-        /// Returns true whenever no exception escapes, and GonderServis already swallows its own
-        /// errors, so this is true even when the server is unreachable.
+        /// Returns true only when the server answered; GonderServis gives "" for an error or an
+        /// empty reply.
         /// </summary>
         public static bool Sorgu(string Kod)
         {
@@ -16,8 +16,7 @@ namespace Lib
             {
                 // Kod is appended without URL encoding, so characters like '&' or spaces change
                 // the query.
-                GonderServis("https://api.vendor.example/Api/Sorgu?Kod=" + Kod);
-                return true;
+                return GonderServis("https://api.vendor.example/Api/Sorgu?Kod=" + Kod) != "";
             }
             catch (Exception)
             {

@@ -7,10 +7,9 @@ namespace Lib
     public class Tem
     {
         /// <summary>
-        /// The port name is read from Ayar once, at type initialization, so later changes to
-        /// Ayar.TeraziPort are not applied to this object.
+        /// Made anew from Ayar.TeraziPort each time teraziDinle opens the scale.
         /// </summary>
-        public static SerialPort mySerialPort = new SerialPort(Ayar.TeraziPort);
+        public static SerialPort mySerialPort = new SerialPort();
         public static string Oku { get; set; }
         public static bool okuyalim = false;
         public static bool devam = false;
@@ -19,8 +18,8 @@ namespace Lib
 
 
         /// <summary>
-        /// Only port names starting with "COM" are opened. The flags are set after teraziDinle even
-        /// if it reports failure.
+        /// Only port names starting with "COM" are opened. The flags are set only when teraziDinle
+        /// opened the port.
         /// </summary>
         public static bool Dinle()
         {
@@ -28,7 +27,10 @@ namespace Lib
             {
                 if (Ayar.TeraziPort.StartsWith("COM"))
                 {
-                    teraziDinle();
+                    if (!teraziDinle())
+                    {
+                        return false;
+                    }
                     okuyalim = true;
                     devam = true;
                     return true;
@@ -242,8 +244,8 @@ namespace Lib
                     return false;
                 }
 
-                // The same instance is closed and disposed and then reconfigured and reopened.
-                // Each successful call adds one more DataReceived subscription.
+                // The old port is closed and disposed, and a new one for the current setting is
+                // configured and opened, with one DataReceived subscription.
                 if (mySerialPort != null && mySerialPort.IsOpen)
                 {
                     mySerialPort.Close();
@@ -253,6 +255,7 @@ namespace Lib
                 {
                     mySerialPort.Dispose();
                 }
+                mySerialPort = new SerialPort(Ayar.TeraziPort);
 
                 mySerialPort.BaudRate = 9600;
                 mySerialPort.Parity = Parity.None;

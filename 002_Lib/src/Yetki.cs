@@ -232,13 +232,10 @@ namespace Lib
                     yetki.Durum = false;
                     Ekle.Yetki(con, yetki);
                 }
-                // Durum is not set in this branch, so the new row takes whatever value the
-                // previous insert left on the shared object. That is true if a defaulted-true row
-                // such as "Satış Fişleri Giriş" was inserted earlier in this call, otherwise
-                // false.
                 if (model.Where(u => u.Ad == "Satış Ekranı Miktar Düşür").FirstOrDefault() == null)
                 {
                     yetki.Ad = "Satış Ekranı Miktar Düşür";
+                    yetki.Durum = false;
                     Ekle.Yetki(con, yetki);
                 }
                 if (model.Where(u => u.Ad == "Ikram").FirstOrDefault() == null)

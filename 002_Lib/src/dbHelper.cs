@@ -31,15 +31,15 @@ namespace Lib
 
                 if (Global.UserID == "")
                 {
-                    builder.UserID = "sa";
+                    Global.UserID = "sa";
                 }
                 if (Global.Password == "")
                 {
-                    builder.Password = "YOUR_SQL_PASSWORD";
+                    Global.Password = "YOUR_SQL_PASSWORD";
                 }
                 if (Global.DataSource == "")
                 {
-                    builder.DataSource = ".\\SQL2008R2";
+                    Global.DataSource = ".\\SQL2008R2";
                 }
 
                 builder.InitialCatalog = Global.InitialCatalog;

@@ -83,7 +83,8 @@ static JsonObject Sale(JsonObject req, JsonObject handle, ref int invoices)
                 ["Name"] = (string)i!["Name"],
                 ["ItemQuantity"] = i["ItemQuantity"]!.GetValue<decimal>(),
                 ["UnitPriceAmount"] = i["UnitPriceAmount"]!.GetValue<decimal>(),
-                ["TotalPriceAmount"] = i["TotalPriceAmount"]!.GetValue<decimal>()
+                ["TotalPriceAmount"] = i["TotalPriceAmount"]!.GetValue<decimal>(),
+                ["TaxGroupCode"] = (string)i["TaxGroupCode"]
             }).ToArray()),
             ["AddedPayments"] = new JsonArray(payments.Select(p => (JsonNode)new JsonObject
             {

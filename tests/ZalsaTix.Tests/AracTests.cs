@@ -41,6 +41,9 @@ namespace ZalsaTix.Tests
             Assert.Equal("SQLite format 3", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(dosya), 0, 15));
             Directory.Delete("/tmp/" + klasor, true);
 
+            Global.IntegratedSecurity = true;
+            try { Assert.Equal("", AutoYedek.Baslat()); }
+            finally { Global.DataSource = null; }
             string zip = AutoYedek.Baslat();
             Assert.EndsWith(".zip", zip);
             Assert.True(File.Exists(zip));
@@ -68,6 +71,7 @@ namespace ZalsaTix.Tests
 
             Assert.Equal("2000000000015", Genel.BarkodOlustur("200000000001"));
             Assert.Equal("8690000000012", Genel.BarkodOlustur("869000000001"));
+            Assert.Equal("0123456789012", Genel.BarkodOlustur("012345678901"));
             Assert.False(Genel.DecimalKontrol("0"));
             Assert.True(Genel.DecimalKontrol("5"));
             Assert.False(Genel.DecimalKontrol("10000000"));
@@ -121,7 +125,7 @@ namespace ZalsaTix.Tests
             Reg.TopluOku();
             var fis = Ortam.YeniFis(con, (int)fisTipi.MasaSatis, Ekle.Masa(con, 0, "Pavo Masasi", 0, Ortam.Salon), DateTime.MinValue);
             Ortam.Satir(con, fis, Ortam.Cay, 2, 10m);
-            Ortam.Satir(con, fis, Ortam.Kahve, 1, 40m);
+            Ortam.Satir(con, fis, Ekle.Urun(con, new frUrun { Ad = "Kola", Aktif = true, KategoriId = Ortam.Kategori, SatisFiyat = 40m, KdvOrani = 20 }), 1, 40m);
             Ekle.FisDetay(con, new frFisDetay { Aktif = true, FisId = fis.Id, UrunId = -1, Miktar = 1, Fiyat = -5 }, fis);
             Ekle.Odeme(con, new frOdeme { FisId = fis.Id, Tutar = 25, OdemeTipiId = 1 });
             Ekle.Odeme(con, new frOdeme { FisId = fis.Id, Tutar = 30, OdemeTipiId = 2 });
@@ -132,7 +136,7 @@ namespace ZalsaTix.Tests
             Assert.StartsWith("PVS", (string)json["Data"]["FinancialDocuments"][0]["InvoiceNo"]);
             Assert.Equal(55m, (decimal)json["Data"]["TotalPrice"]);
             Assert.Equal(60m, (decimal)json["Data"]["GrossPrice"]);
-            Assert.Equal(2, json["Data"]["AddedSaleItems"].Count());
+            Assert.Equal(new[] { "KDV10", "KDV20" }, json["Data"]["AddedSaleItems"].Select(i => (string)i["TaxGroupCode"]));
             Assert.Equal("Fis Id Hatalı", Pavo.Sat(con, 0, "", "", "", ""));
         }
 

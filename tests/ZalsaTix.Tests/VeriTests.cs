@@ -36,6 +36,10 @@ namespace ZalsaTix.Tests
             Assert.Equal("127.0.0.1,1433", Global.DataSource);
             Assert.Equal(Global.DataConnection, yeni.ConnectionString);
             Assert.Contains("Initial Catalog=ZalsaTix", yeni.ConnectionString);
+            Reg.SqlKaydet("SQLUser", "");
+            Global.DataSource = null;
+            try { Assert.Contains("User ID=sa", new dbHelper().con().ConnectionString); }
+            finally { Reg.SqlKaydet("SQLUser", "sa"); Global.DataSource = null; }
             Assert.True(Genel.SqlBaglantiKontrol(yeni));
             Assert.False(Genel.SqlBaglantiKontrol(new System.Data.SqlClient.SqlConnection("Data Source=127.0.0.1,1;Connect Timeout=1;User ID=sa;Password=x")));
         }
@@ -51,7 +55,9 @@ namespace ZalsaTix.Tests
             string barkod = Bilgi.MaxBarkod(con, false);
             Assert.Equal(barkod, Bilgi.UrunBulId(con, Ortam.Urun(con, "Ayran", 15m, 5m)).Barkod);
             Assert.Equal((decimal.Parse(barkod) + 10).ToString(), Bilgi.MaxBarkod(con, false));
-            Assert.Equal("220000000011", Bilgi.MaxBarkod(con, true));
+            Assert.Equal("270000000011", Bilgi.MaxBarkod(con, true));
+            Ekle.Urun(con, new frUrun { Ad = "Peynir", Aktif = true, KategoriId = Ortam.Kategori, Tartim = true, Barkod = "270000000011" });
+            Assert.Equal("270000000021", Bilgi.MaxBarkod(con, true));
             int plu = Bilgi.PluGetir(con);
             int pluUrun = Ekle.Urun(con, new frUrun { Ad = "Simit", Aktif = true, KategoriId = Ortam.Kategori, SatisFiyat = 15, PluNo = plu });
             Assert.Equal(pluUrun, Bilgi.UrunPlu(con, plu).Id);
@@ -144,6 +150,7 @@ namespace ZalsaTix.Tests
             Assert.Contains(Liste.Kategori(con, true), k => k.Ad == "İçecek");
             Assert.Contains(Liste.Kategori(con), k => k.Id == Ortam.Kategori);
             Assert.Equal(2, Liste.Urunler(con, Ortam.Kategori, true).Count(u => (u.Id == Ortam.Cay || u.Id == Ortam.Kahve) && u.Kategori == "İçecek"));
+            Ekle.Urun(con, new frUrun { Ad = "Eski", Aktif = false, KategoriId = Ortam.Kategori, Barkod = "kahve-eski" });
             Assert.Equal("İçecek", Liste.UrunAra(con, "kahve").Single().Kategori);
             Assert.Contains(Liste.UrunlerButon(con, Ortam.Kategori), u => u.Id == Ortam.Cay);
             int azalan = Ekle.Urun(con, new frUrun { Ad = "Su", Aktif = true, KategoriId = Ortam.Kategori, SatisFiyat = 5, Minimal = 10 });
@@ -163,6 +170,7 @@ namespace ZalsaTix.Tests
             Assert.Equal(2, Liste.EkstreCariFis(con, cari).Count);
             Assert.Equal("Cari Borçlu", Liste.CariAra(con, "Cari Borçlu").Single().Ad);
 
+            Sil.FisDetayPasif(con, Ekle.FisDetay(con, new frFisDetay { Aktif = true, FisId = cariFis.Id, UrunId = -1, Miktar = 1, Fiyat = -5 }, cariFis));
             var bugun = Liste.Fis(con, true, DateTime.Today, DateTime.Today, 0, false, true, 0);
             Assert.Equal(80m, bugun.Single(f => f.Id == cariFis.Id).KalanTutar);
             Assert.Equal("Cari Borçlu", bugun.Single(f => f.Id == cariFis.Id).Cari);
@@ -176,6 +184,7 @@ namespace ZalsaTix.Tests
             var grup = Liste.UrunSatisGroup(con, DateTime.Today, DateTime.Today, 0).Where(u => u.UrunId == Ortam.Kahve && u.SatisFiyat == 40m).Single();
             Assert.Equal(grup.Miktar * 40m, grup.ToplamTutar);
             Assert.Equal(grup.Miktar * 32m, grup.Kar);
+            Assert.DoesNotContain(Liste.UrunSatisGroup(con, DateTime.Today, DateTime.Today, 99999), u => u.UrunId == Ortam.Kahve);
             Ekle.Odeme(con, new frOdeme { FisId = fis.Id, Tutar = 60, OdemeTipiId = 1 });
             Ekle.FisDetayKaydet(con, fis);
             Ekle.FisKapat(con, fis);
@@ -257,6 +266,9 @@ namespace ZalsaTix.Tests
             Assert.False(Yetki.YetkiCek(con, k));
             Yetki.Toparla(con, k);
             Assert.Equal(Yetki.Toparla(con, k).Count, Liste.Yetki(con, k).Count);
+            con.Execute("delete from frYetki where KullaniciId=@k and Ad in (N'Satış Fişleri Giriş', N'Satış Ekranı Miktar Düşür')", new { k });
+            Yetki.Toparla(con, k);
+            Assert.False(Bilgi.Yetki(con, k).Single(y => y.Ad == "Satış Ekranı Miktar Düşür").Durum);
             var fiyat = Bilgi.Yetki(con, k).Single(y => y.Ad == "Fiyat Değiştirme");
             fiyat.Durum = true;
             Ekle.Yetki(con, fiyat);

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using RestSharp;
+using Dapper;
 using Lib;
 
 namespace TalvaDex
@@ -12,7 +13,7 @@ namespace TalvaDex
         /// <summary>
         /// Uploads the store's data to the central service when the company's server record has
         /// transfer enabled. Returns true also when nothing was sent, because the record is missing
-        /// or transfer is off; false only when an exception was caught and logged.
+        /// or transfer is off; false when the upload failed or an exception was caught and logged.
         /// </summary>
         public static bool AktarimBaslat(int FirmaId)
         {
@@ -68,20 +69,22 @@ namespace TalvaDex
 
                         model.ListeMinimal = Lib.Liste.UrunlerMinimal(dbHelper.con(90));
                         model.ListeLog = Lib.Liste.LogListe(dbHelper.con(90));
-                        // One report per day in the window, built from the same day count as the
-                        // other lists.
-                        model.ListeZRapor = AlZRapor(sunucugun);
+                        // One report per day in the window: the sunucugun previous days and today.
+                        model.ListeZRapor = AlZRapor(sunucugun + 1);
                         model.LocalVersiyon = Lib.Reg.VersiyonOgren();
                         model.DataAdi = Lib.Reg.OkuSQL("SQLServer") + " -- " + Lib.Reg.OkuSQL("SQLData");
 
-                        // The reply text and any error string returned by Gonder are discarded, so
-                        // the lines below run even when the upload failed.
-                        Gonder("", model);
+                        // A failed upload leaves the log rows unsent for the next transfer.
+                        string cevap = Gonder("", model);
+                        if (cevap.StartsWith("Error: "))
+                        {
+                            Lib.Log.YazTxt("Sunucu Yedeklenemedi - " + cevap);
+                            return false;
+                        }
 
                         Lib.Log.YazTxt("Sunucu Yedeklendi");
-                        // Marks every log row as sent, including rows written after LogListe was
-                        // read above.
-                        Lib.Genel.Sorgu(dbHelper.con(90), "Update frLog Set Gon="+Lib.Format.Bit(true));
+                        // Marks as sent only the log rows that LogListe read above.
+                        dbHelper.con(90).Execute("Update frLog Set Gon=" + Lib.Format.Bit(true) + " Where Id <= @SonId", new { SonId = model.ListeLog?.Select(l => l.Id).DefaultIfEmpty().Max() ?? 0 });
 
                     }
                 }
@@ -96,8 +99,8 @@ namespace TalvaDex
         }
 
         /// <summary>
-        /// Posts the model as JSON and returns the response body, or an error text; it never
-        /// throws. The json parameter is not used.
+        /// Posts the model as JSON and returns the response body, or an error text starting with
+        /// "Error: "; it never throws. The json parameter is not used.
         /// </summary>
         private static string Gonder(string json, SunucuGonderModel model)
         {
@@ -116,15 +119,15 @@ namespace TalvaDex
                 postTaskRequest.Timeout = int.MaxValue;
                 IRestResponse postTaskResponse =
                                 client.Execute(postTaskRequest);
-                if (postTaskResponse.ErrorMessage != null)
+                if (postTaskResponse.ErrorMessage != null || !postTaskResponse.IsSuccessful)
                 {
-                    return "Error: " + postTaskResponse.ErrorMessage;
+                    return "Error: " + (postTaskResponse.ErrorMessage ?? postTaskResponse.StatusCode.ToString());
                 }
                 return postTaskResponse.Content;
             }
             catch (Exception ex)
             {
-                return ex.Message.ToString();
+                return "Error: " + ex.Message.ToString();
             }
         }
 
