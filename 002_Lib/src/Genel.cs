@@ -483,7 +483,7 @@ namespace Lib
         {
             try
             {
-                return ozet == ParolaOzet(parola, Convert.FromBase64String(ozet.Split(':')[0]));
+                return parola != null && ozet == ParolaOzet(parola, Convert.FromBase64String(ozet.Split(':')[0]));
             }
             catch (Exception)
             {
