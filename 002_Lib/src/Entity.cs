@@ -330,28 +330,6 @@ namespace Lib
         public decimal Tutar { get; set; }
         public frUrun Urun { get; set; }
     }
-    /// <summary>
-    /// Route values for a redirect to an action that takes an int t.
-    /// </summary>
-    public class b<T>
-    {
-        public T t { get; set; }
-        public b(T t) { this.t = t; }
-    }
-    public class c<T1, T2>
-    {
-        public T1 Item1 { get; set; }
-        public T2 Item2 { get; set; }
-        public c(T1 item1, T2 item2) { Item1 = item1; Item2 = item2; }
-    }
-    /// <summary>
-    /// Parameter object of a stored procedure that takes @Id.
-    /// </summary>
-    public class h<T>
-    {
-        public T Id { get; set; }
-        public h(T id) { Id = id; }
-    }
     public enum fisTipi
     {
         UrunSatisi = 1,

@@ -109,7 +109,7 @@ namespace Lib
         {
             try
             {
-                h<int> p = new h<int>(UrunId);
+                var p = new { Id = UrunId };
 
                 // An unlimited command timeout means a slow sp_SilUrun blocks the caller
                 // indefinitely.

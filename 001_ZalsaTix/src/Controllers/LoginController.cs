@@ -21,7 +21,7 @@ namespace ZalsaTix.Controllers
             {
                
                 Session["AktifKullaniciId"] = kul.FirstOrDefault().Id;
-                return RedirectToAction("Index", "Bs", new b<Int32>(kul.FirstOrDefault().Id));
+                return RedirectToAction("Index", "Bs", new { t = kul.FirstOrDefault().Id });
             }
 
 
@@ -43,7 +43,7 @@ namespace ZalsaTix.Controllers
                     return Json(false);
                 }
                 Session["AktifKullaniciId"] = temp.Id;
-                return Json(new c<bool, Int32>(true, temp.Id));
+                return Json(new Tuple<bool, Int32>(true, temp.Id));
             }
             catch (Exception)
             {
