@@ -913,14 +913,14 @@ namespace Lib
                 {
                     return false;
                 }
-                if (Fis.Tip == 2 || Fis.Tip == 3 || Fis.Tip == 7)
+                if (Fis.Tip == (int)fisTipi.IadeAlim || Fis.Tip == (int)fisTipi.FaturaGiris || Fis.Tip == (int)fisTipi.Uretim)
                 {
                 }
-                else if (Fis.Tip == 1 || Fis.Tip == 4 || Fis.Tip == 14 || Fis.Tip == 16 || Fis.Tip == 17)
+                else if (Fis.Tip == (int)fisTipi.UrunSatisi || Fis.Tip == (int)fisTipi.FaturaCikis || Fis.Tip == 14 || Fis.Tip == (int)fisTipi.MasaSatis || Fis.Tip == (int)fisTipi.PaketServis)
                 {
                     Miktar = Miktar * -1;
                 }
-                if (Fis.Tip == 11)
+                if (Fis.Tip == (int)fisTipi.DepoTransfer)
                 {
                     Miktar = Miktar * -1;
                 }
@@ -935,12 +935,12 @@ namespace Lib
                                     INSERT INTO frStok (UrunId, DepoId, Stok) VALUES ({5}, {6}, {7});
                                 END
                                 ", Fis.KaynakId, UrunId, Format.Dec(Miktar), UrunId, Fis.KaynakId, UrunId, Fis.KaynakId,Format.Dec(Miktar));
-                if (Fis.Tip == 8)
+                if (Fis.Tip == (int)fisTipi.Sayim)
                 {
                     Sorgu = Sorgu.Replace("= Stok +", "=");
                 }
                 Genel.Sorgu(con, Sorgu);
-                if (Fis.Tip == 11)
+                if (Fis.Tip == (int)fisTipi.DepoTransfer)
                 {
 
                     string SorguHedef = string.Format(@"IF EXISTS (SELECT 1 FROM frStok WHERE DepoId = {0} AND UrunId = {1})
@@ -983,7 +983,7 @@ namespace Lib
                                 END
                                 ", Fis.KaynakId, UrunId,Format.Dec(urun.Stok), UrunId, Fis.KaynakId, urun.Id, Fis.KaynakId, Format.Dec(urun.Stok));
                 Genel.Sorgu(con, Sorgu);
-                if (Fis.Tip == 11)
+                if (Fis.Tip == (int)fisTipi.DepoTransfer)
                 {
                     frUrun urun1 = Bilgi.UrunStokfnc(con, UrunId, Fis.HedefId);
                     string SorguHedef = string.Format(@"IF EXISTS (SELECT 1 FROM frStok WHERE DepoId = {0} AND UrunId = {1})

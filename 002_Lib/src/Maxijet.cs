@@ -35,7 +35,7 @@ namespace Lib
                 MaxiJettOrderRequest order = new MaxiJettOrderRequest
                 {
                     storeId = Convert.ToInt32(Ayar.MaxijetStoreId),
-                    paymentType = OdemeTipi == 1 ? "CASH" : "CREDIT_CARD",
+                    paymentType = OdemeTipi == (int)Enums.OdemeTipi.Nakit ? "CASH" : "CREDIT_CARD",
                     price = Fis.Tutar,
                     customerFirstName = FisCari.Ad,
                     customerLastName = ".",

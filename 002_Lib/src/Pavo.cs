@@ -36,9 +36,9 @@ namespace Lib
 					.Sum(u => u.Tutar);
 
 				// ödemelerden toplamı toplar
-				decimal Nakit = lOdeme.Where(u => u.OdemeTipiId == 1)
+				decimal Nakit = lOdeme.Where(u => u.OdemeTipiId == (int)Enums.OdemeTipi.Nakit)
 					.Sum(u => u.Tutar);
-				decimal KrediKarti = lOdeme.Where(u => u.OdemeTipiId == 2)
+				decimal KrediKarti = lOdeme.Where(u => u.OdemeTipiId == (int)Enums.OdemeTipi.KrediKarti)
 					.Sum(u => u.Tutar);
 				// The sale total comes from recorded payments, not from the item lines, and only
 				// payment types 1 and 2 count; any other type is left out of TotalPrice and

@@ -223,9 +223,9 @@ namespace ZalsaTix.Controllers
                     Aktif = true,
                     AcilisTarih = DateTime.Now,
                     MasaId = Masa.Id,
-                    Tip = 16,
+                    Tip = (int)Enums.FisHareketTipi.Masa,
                     KullaniciId = OgrenAktifKullanici(),
-                    KaynakId = 1,
+                    KaynakId = (int)Enums.Depo.Kasa,
 
                 };
 
