@@ -9,8 +9,7 @@ namespace ZalsaTix
     {
         public SqlConnection con()
         {
-            string a = ConfigurationManager.ConnectionStrings["con"].ConnectionString; 
-            SqlConnectionStringBuilder csb = new SqlConnectionStringBuilder(a);
+            SqlConnectionStringBuilder csb = new SqlConnectionStringBuilder(ConfigurationManager.ConnectionStrings["con"].ConnectionString);
             csb.ConnectTimeout = 60;
             return new SqlConnection(csb.ToString());
         }

@@ -95,9 +95,8 @@ namespace Lib
         {
             try
             {
-                dbHelper db = new dbHelper();
                 string Sorgu = "select * from frKullanici Where Aktif=1";
-                var Liste = con.Query<frKullanici>(Sorgu).ToList();
+                con.Query<frKullanici>(Sorgu).ToList();
                 return true;
             }
             catch (Exception err)
@@ -416,24 +415,24 @@ namespace Lib
             {
                 string Barkod = Convert.ToInt64(BarkodNo).ToString("D" + BarkodNo.Length);
 
-                string sola = Barkod.ToString().Substring(0, 1);
-                string sag = Barkod.ToString().Substring(2, 1);
-                string orta = Barkod.ToString().Substring(4, 1);
-                string sag2 = Barkod.ToString().Substring(6, 1);
-                string sola2 = Barkod.ToString().Substring(8, 1);
-                string orta2 = Barkod.ToString().Substring(10, 1);
+                string sola = Barkod.Substring(0, 1);
+                string sag = Barkod.Substring(2, 1);
+                string orta = Barkod.Substring(4, 1);
+                string sag2 = Barkod.Substring(6, 1);
+                string sola2 = Barkod.Substring(8, 1);
+                string orta2 = Barkod.Substring(10, 1);
 
-                string sola3 = Barkod.ToString().Substring(1, 1);
-                string orta3 = Barkod.ToString().Substring(3, 1);
-                string sag3 = Barkod.ToString().Substring(5, 1);
-                string orta4 = Barkod.ToString().Substring(7, 1);
-                string sola4 = Barkod.ToString().Substring(9, 1);
-                string sag4 = Barkod.ToString().Substring(11, 1);
+                string sola3 = Barkod.Substring(1, 1);
+                string orta3 = Barkod.Substring(3, 1);
+                string sag3 = Barkod.Substring(5, 1);
+                string orta4 = Barkod.Substring(7, 1);
+                string sola4 = Barkod.Substring(9, 1);
+                string sag4 = Barkod.Substring(11, 1);
 
                 Int32 solasayi = Convert.ToInt32(sola);
                 Int32 sagsayi = Convert.ToInt32(sag);
                 Int32 ortasayi = Convert.ToInt32(orta);
-                Int32 sag2savi = Convert.ToInt32(sag2);
+                Int32 sag2sayi = Convert.ToInt32(sag2);
                 Int32 sola2sayi = Convert.ToInt32(sola2);
                 Int32 orta2sayi = Convert.ToInt32(orta2);
 
@@ -445,12 +444,12 @@ namespace Lib
                 Int32 sag4sayi = Convert.ToInt32(sag4);
 
                 int sayi = (sola3sayi + orta3sayi + sag3sayi + orta4sayi + sola4sayi + sag4sayi) * 3;
-                int sayi1 = solasayi + sagsayi + ortasayi + sag2savi + sola2sayi + orta2sayi;
+                int sayi1 = solasayi + sagsayi + ortasayi + sag2sayi + sola2sayi + orta2sayi;
                 int toplam = sayi + sayi1;
                 // When the total is already a multiple of 10 this gives 0, not 10.
                 int fark = (10 * ((toplam + 9) / 10) - toplam);
 
-                return System.Convert.ToString(BarkodNo).Substring(0, 12) + System.Convert.ToString(fark);
+                return BarkodNo.Substring(0, 12) + fark;
             }
             catch (Exception err)
             {

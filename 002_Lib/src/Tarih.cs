@@ -117,7 +117,6 @@ namespace Lib
         {
             try
             {
-                dbHelper dbh = new dbHelper();
                 char[] ayraçlar = { '.', '-', ':', ' ', '/' };
                 string[] wordList = trh.Split(ayraçlar);     //belirtilen karakterlere göre ayır     gelen tarih dd.MM.yyyy formatında
 

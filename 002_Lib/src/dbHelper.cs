@@ -73,7 +73,7 @@ namespace Lib
             try
             {
                 Baglanti = Baglanti.Replace("\\\\", "\\");
-                return new SqlConnection((Baglanti.Substring(0, (Baglanti.Length - 3)) + "4").ToString());
+                return new SqlConnection(Baglanti.Substring(0, Baglanti.Length - 3) + "4");
             }
             catch (Exception)
             {

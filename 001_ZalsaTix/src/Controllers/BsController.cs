@@ -135,7 +135,7 @@ namespace ZalsaTix.Controllers
             }
             catch (Exception ex)
             {
-                return Json(ex.Message.ToString());
+                return Json(ex.Message);
             }
         }
 
@@ -259,8 +259,7 @@ namespace ZalsaTix.Controllers
                     return Json(0);
                 }
 
-                Lib.frMasa Masa = new Lib.frMasa();
-                Masa = Lib.Bilgi.Masa(db.con(),MasaId);
+                Lib.frMasa Masa = Lib.Bilgi.Masa(db.con(),MasaId);
                 if (Masa == null)
                 {
                     return Json(0);
@@ -295,7 +294,7 @@ namespace ZalsaTix.Controllers
                     YeniFisDetay.KullaniciId = OgrenAktifKullanici();
                     YeniFisDetay.YazdirmaServisi = true;
 
-                    int FisDetayId = Lib.Ekle.FisDetay(db.con(), YeniFisDetay, Masa.MasaFisi);
+                    Lib.Ekle.FisDetay(db.con(), YeniFisDetay, Masa.MasaFisi);
                 }
 
                 if (MasaFisId > 0)
@@ -387,8 +386,7 @@ namespace ZalsaTix.Controllers
         {
             try
             {
-                int s = Convert.ToInt32(Session["AktifMasaId"]);
-                return s;
+                return Convert.ToInt32(Session["AktifMasaId"]);
             }
 
             catch (Exception e)
