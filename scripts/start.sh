@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Builds and starts the waiter web app on http://127.0.0.1:${WEB_PORT:-8080}/ with what it needs:
-# the SQL Server stand-in (stubs/SqlServer, database $SQL_DB or run/zalsatix.db made from 002_Lib/Schema.sql),
+# the SQL Server stand-in (stubs/SqlServer, database $SQL_DB or run/zalsatix.db made from Lib/Schema.sql),
 # the Pavo terminal stand-in (stubs/Pavo), fastcgi-mono-server4 with the app and nginx in front of it.
 # Logs and pids go to run/. scripts/stop.sh stops them.
 set -euo pipefail
@@ -14,10 +14,10 @@ wait_up() { for _ in $(seq 1 "${2:-60}"); do up "$1" && return 0; sleep 1; done;
 
 dotnet build -v q -nologo "$root/stubs/SqlServer/SqlServer.csproj" >/dev/null
 dotnet build -v q -nologo "$root/stubs/Pavo/Pavo.csproj" >/dev/null
-dotnet build -v q -nologo "$root/001_ZalsaTix/ZalsaTix.csproj" >/dev/null
+dotnet build -v q -nologo "$root/ZalsaTix/ZalsaTix.csproj" >/dev/null
 
 if ! up "$sql_port"; then
-  nohup dotnet "$root/stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll" "$sql_port" "${SQL_DB:-$run/zalsatix.db}" "$root/002_Lib/Schema.sql" \
+  nohup dotnet "$root/stubs/SqlServer/bin/Debug/net10.0/SqlServer.dll" "$sql_port" "${SQL_DB:-$run/zalsatix.db}" "$root/Lib/Schema.sql" \
     >"$run/sqlserver.log" 2>&1 & echo $! >"$run/sqlserver.pid"
   wait_up "$sql_port"
 fi
@@ -26,7 +26,7 @@ if ! up 4568; then
   wait_up 4568
 fi
 if ! up "$fcgi_port"; then
-  (cd "$root/001_ZalsaTix/src" && exec nohup fastcgi-mono-server4 /applications=/:"$root/001_ZalsaTix/src" \
+  (cd "$root/ZalsaTix" && exec nohup fastcgi-mono-server4 /applications=/:"$root/ZalsaTix" \
     /socket=tcp:127.0.0.1:"$fcgi_port") >"$run/fastcgi.log" 2>&1 & echo $! >"$run/fastcgi.pid"
   wait_up "$fcgi_port"
 fi
@@ -43,7 +43,7 @@ http {
   uwsgi_temp_path $run/nginx; scgi_temp_path $run/nginx;
   server {
     listen 127.0.0.1:$web_port;
-    root $root/001_ZalsaTix/src;
+    root $root/ZalsaTix;
     location / {
       include /etc/nginx/fastcgi_params;
       fastcgi_param PATH_INFO "";

@@ -1,4 +1,4 @@
--- Database of the point-of-sale system: the tables, columns and routines that 002_Lib and 001_ZalsaTix use.
+-- Database of the point-of-sale system: the tables, columns and routines that Lib and ZalsaTix use.
 CREATE TABLE [dbo].[frKullanici] (
     [Id] INT IDENTITY(1,1) NOT NULL CONSTRAINT [PK_frKullanici] PRIMARY KEY,
     [Aktif] BIT NOT NULL DEFAULT 1,
