@@ -774,7 +774,11 @@ namespace Lib
         {
             try
             {
-                string s = "select u.Id, u.Ad,u.KategoriId,u.SatisFiyat,u.Barkod,\r\n                              isnull((k.Ad),'') as Kategori \r\n                              from frUrun u\r\n                              left join frKategori k on k.Id = u.KategoriId\r\n                              Where u.Aktif=1 and (u.Ad like @kelime or u.Barkod like @kelime)";
+                string s = @"select u.Id, u.Ad,u.KategoriId,u.SatisFiyat,u.Barkod,
+                              isnull((k.Ad),'') as Kategori 
+                              from frUrun u
+                              left join frKategori k on k.Id = u.KategoriId
+                              Where u.Aktif=1 and (u.Ad like @kelime or u.Barkod like @kelime)";
                 // The search word is wrapped in % so it matches anywhere in the name or barcode.
                 return con.Query<frUrun>(s, new { kelime = "%" + kelime + "%" }).ToList();
             }

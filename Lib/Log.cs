@@ -160,7 +160,25 @@ namespace Lib
             {
                 log.LocalIp = Lib.Genel.GetLocalIp();
 
-                string SqlCumle = "INSERT INTO [frLog]\r\n                                       ([Detay]\r\n                                       ,[Form]\r\n                                       ,[Tarih]\r\n                                       ,[Kullanici]\r\n                                       ,[Islem]\r\n                                       ,[Exc]\r\n                                       ,[LocalIp]\r\n                                       ,[Gon])\r\n                                 VALUES\r\n                                       (@Detay\r\n                                       ,@Form\r\n                                       ,@Tarih\r\n                                       ,@Kullanici\r\n                                       ,@Islem\r\n                                       ,@Exc\r\n                                       ,@LocalIp\r\n                                       ,@Gon\r\n                                )";
+                string SqlCumle = @"INSERT INTO [frLog]
+                                       ([Detay]
+                                       ,[Form]
+                                       ,[Tarih]
+                                       ,[Kullanici]
+                                       ,[Islem]
+                                       ,[Exc]
+                                       ,[LocalIp]
+                                       ,[Gon])
+                                 VALUES
+                                       (@Detay
+                                       ,@Form
+                                       ,@Tarih
+                                       ,@Kullanici
+                                       ,@Islem
+                                       ,@Exc
+                                       ,@LocalIp
+                                       ,@Gon
+                                )";
                 // Tarih and Kullanici come from the clock and Global here, not from the log
                 // object, so values set by the caller for them are not stored.
                 int cont = con.Execute(SqlCumle, new
