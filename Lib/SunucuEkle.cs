@@ -36,8 +36,8 @@ namespace Lib
             catch (Exception ex)
             {
                 dbHelper dbH = new dbHelper();
-                // Failures are written to the log database through connection 90 rather than
-                // thrown.
+                // Failures are written to the log database through a new connection with a
+                // 90-second timeout rather than thrown.
                 Log.Yzdb(dbH.con(90), ex, MethodBase.GetCurrentMethod().DeclaringType.Name, MethodBase.GetCurrentMethod().Name, "");
                 return 0;
             }
