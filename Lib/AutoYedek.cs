@@ -56,7 +56,6 @@ namespace Lib
         {
             try
             {
-                dbHelper dbHelper = new dbHelper();
                 string yol = "C:\\VelroZoYedek";
                 if (System.IO.Directory.Exists("C:\\VelroZoYedek") == false)
                 {

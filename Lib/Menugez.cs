@@ -120,12 +120,12 @@ namespace Lib
 
                 RestClient client = new RestClient("https://api.menugez.com/Bey/");
   
-                var requst = new RestRequest("MenuGuncelle", Method.POST);
-                requst.RequestFormat = DataFormat.Json;
-                requst.AddBody(model);
+                var request = new RestRequest("MenuGuncelle", Method.POST);
+                request.RequestFormat = DataFormat.Json;
+                request.AddBody(model);
                 // int.MaxValue makes the upload wait effectively without limit.
-                requst.Timeout = int.MaxValue;
-                IRestResponse response = client.Execute(requst);
+                request.Timeout = int.MaxValue;
+                IRestResponse response = client.Execute(request);
 
 
                 // Only transport errors are detected; an HTTP error status still returns its
