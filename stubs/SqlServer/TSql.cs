@@ -7,14 +7,14 @@ using Microsoft.Data.Sqlite;
 
 namespace SqlServerStandIn;
 
-public enum K { Ident, Str, Num, Var, Op, Raw }
+public enum TokKind { Ident, Str, Num, Var, Op, Raw }
 
 public sealed class Tok
 {
-    public K Kind; public string Text; public bool Quoted;
-    public Tok(K kind, string text, bool quoted = false) { Kind = kind; Text = text; Quoted = quoted; }
-    public bool Is(string word) => Kind == K.Ident && !Quoted && string.Equals(Text, word, StringComparison.OrdinalIgnoreCase);
-    public bool IsOp(string op) => Kind == K.Op && Text == op;
+    public TokKind Kind; public string Text; public bool Quoted;
+    public Tok(TokKind kind, string text, bool quoted = false) { Kind = kind; Text = text; Quoted = quoted; }
+    public bool Is(string word) => Kind == TokKind.Ident && !Quoted && string.Equals(Text, word, StringComparison.OrdinalIgnoreCase);
+    public bool IsOp(string op) => Kind == TokKind.Op && Text == op;
     public override string ToString() => Text;
 }
 
@@ -65,31 +65,31 @@ public static class TSql
                     if (s[i] == '\'') { if (i + 1 < s.Length && s[i + 1] == '\'') { sb.Append('\''); i += 2; continue; } i++; break; }
                     sb.Append(s[i++]);
                 }
-                list.Add(new Tok(K.Str, sb.ToString())); continue;
+                list.Add(new Tok(TokKind.Str, sb.ToString())); continue;
             }
             if (ch == '[' || ch == '"')
             {
                 char end = ch == '[' ? ']' : '"'; int e = s.IndexOf(end, i + 1); if (e < 0) e = s.Length;
-                list.Add(new Tok(K.Ident, Fold(s.Substring(i + 1, e - i - 1)), true)); i = e + 1; continue;
+                list.Add(new Tok(TokKind.Ident, Fold(s.Substring(i + 1, e - i - 1)), true)); i = e + 1; continue;
             }
             if (char.IsDigit(ch) || (ch == '.' && i + 1 < s.Length && char.IsDigit(s[i + 1])))
             {
                 int st = i; while (i < s.Length && (char.IsDigit(s[i]) || s[i] == '.')) i++;
-                list.Add(new Tok(K.Num, s.Substring(st, i - st))); continue;
+                list.Add(new Tok(TokKind.Num, s.Substring(st, i - st))); continue;
             }
             if (ch == '@')
             {
                 int st = i; i++; while (i < s.Length && (char.IsLetterOrDigit(s[i]) || s[i] == '_' || s[i] == '@')) i++;
-                list.Add(new Tok(K.Var, s.Substring(st, i - st))); continue;
+                list.Add(new Tok(TokKind.Var, s.Substring(st, i - st))); continue;
             }
             if (char.IsLetter(ch) || ch == '_' || ch == '#')
             {
                 int st = i; while (i < s.Length && (char.IsLetterOrDigit(s[i]) || s[i] == '_' || s[i] == '#' || s[i] == '$')) i++;
-                list.Add(new Tok(K.Ident, Fold(s.Substring(st, i - st)))); continue;
+                list.Add(new Tok(TokKind.Ident, Fold(s.Substring(st, i - st)))); continue;
             }
             string two = i + 1 < s.Length ? s.Substring(i, 2) : "";
-            if (two is "<=" or ">=" or "<>" or "!=" or "!<" or "!>" or "||") { list.Add(new Tok(K.Op, two)); i += 2; continue; }
-            list.Add(new Tok(K.Op, ch.ToString())); i++;
+            if (two is "<=" or ">=" or "<>" or "!=" or "!<" or "!>" or "||") { list.Add(new Tok(TokKind.Op, two)); i += 2; continue; }
+            list.Add(new Tok(TokKind.Op, ch.ToString())); i++;
         }
         return list;
     }
@@ -112,7 +112,7 @@ public static class TSql
         if (t[p].Is("IF"))
         {
             p++; st.Cond = new List<Tok>(); int depth = 0;
-            while (p < t.Count && !(depth == 0 && st.Cond.Count > 0 && t[p].Kind == K.Ident && !t[p].Quoted && Starts.Contains(t[p].Text)))
+            while (p < t.Count && !(depth == 0 && st.Cond.Count > 0 && t[p].Kind == TokKind.Ident && !t[p].Quoted && Starts.Contains(t[p].Text)))
             {
                 if (t[p].IsOp("(")) depth++; else if (t[p].IsOp(")")) depth--;
                 st.Cond.Add(t[p++]);
@@ -140,7 +140,7 @@ public static class TSql
             else if (k.Is("CASE")) cases++;
             else if (k.Is("END")) { if (cases > 0) cases--; else if (d == 0) break; }
             else if (d == 0 && cases == 0 && k.Is("ELSE")) break;
-            else if (d == 0 && k.Kind == K.Ident && !k.Quoted && Starts.Contains(k.Text) && head is not ("CREATE" or "ALTER"))
+            else if (d == 0 && k.Kind == TokKind.Ident && !k.Quoted && Starts.Contains(k.Text) && head is not ("CREATE" or "ALTER"))
             {
                 var prev = st.Tokens[^1];
                 bool cont = (k.Is("SELECT") && head == "INSERT" && !sawValues)
@@ -196,18 +196,18 @@ public static class TSql
         {
             if (item.Count > 1 && item[0].Is("TOP")) item = item.Skip(item[1].IsOp("(") ? 4 : 2).ToList();
             if (item.Count >= 2 && item[^2].Is("AS")) return item[^1].Text;
-            if (item.Count == 1 && item[0].Kind == K.Ident) return item[0].Text;
-            if (item.Count == 3 && item[1].IsOp(".") && item[2].Kind == K.Ident) return item[2].Text;
+            if (item.Count == 1 && item[0].Kind == TokKind.Ident) return item[0].Text;
+            if (item.Count == 3 && item[1].IsOp(".") && item[2].Kind == TokKind.Ident) return item[2].Text;
             return null;
         }).ToList();
         var res = new List<Tok>(t);
         for (int j = order + 2; j < res.Count; j++)
         {
-            bool bare = res[j].Kind == K.Ident && (res[j - 1].Is("BY") || res[j - 1].IsOp(","))
+            bool bare = res[j].Kind == TokKind.Ident && (res[j - 1].Is("BY") || res[j - 1].IsOp(","))
                         && (j + 1 == res.Count || res[j + 1].IsOp(",") || res[j + 1].IsOp(";") || res[j + 1].Is("ASC") || res[j + 1].Is("DESC"));
             if (!bare) continue;
             var hits = names.Select((n, k) => (n, k)).Where(x => string.Equals(x.n, res[j].Text, StringComparison.OrdinalIgnoreCase)).ToList();
-            if (hits.Count == 1) res[j] = new Tok(K.Num, (hits[0].k + 1).ToString());
+            if (hits.Count == 1) res[j] = new Tok(TokKind.Num, (hits[0].k + 1).ToString());
         }
         return res;
     }
@@ -222,7 +222,7 @@ public static class TSql
         for (int i = 0; i < t.Count; i++)
         {
             var k = t[i];
-            if (k.Kind == K.Ident && string.Equals(k.Text, "dbo", StringComparison.OrdinalIgnoreCase) && i + 1 < t.Count && t[i + 1].IsOp(".")) { i++; continue; }
+            if (k.Kind == TokKind.Ident && string.Equals(k.Text, "dbo", StringComparison.OrdinalIgnoreCase) && i + 1 < t.Count && t[i + 1].IsOp(".")) { i++; continue; }
             if (k.IsOp("(")) { depth++; sb.Append('('); continue; }
             if (k.IsOp(")"))
             {
@@ -233,15 +233,15 @@ public static class TSql
             if (sb.Length > 0 && sb[^1] != '(' && sb[^1] != '.') sb.Append(' ');
             switch (k.Kind)
             {
-                case K.Str:
+                case TokKind.Str:
                     sb.Append(Lit(CanonText(k.Text) ?? k.Text)); continue;
-                case K.Var when !k.Text.StartsWith("@@"):
+                case TokKind.Var when !k.Text.StartsWith("@@"):
                     sb.Append(k.Text.ToLowerInvariant()); continue;
-                case K.Num: case K.Var: case K.Raw:
+                case TokKind.Num: case TokKind.Var: case TokKind.Raw:
                     sb.Append(k.Text.Equals("@@IDENTITY", StringComparison.OrdinalIgnoreCase) ? "last_insert_rowid()"
                             : k.Text.Equals("@@ROWCOUNT", StringComparison.OrdinalIgnoreCase) ? "changes()" : k.Text);
                     continue;
-                case K.Op:
+                case TokKind.Op:
                     sb.Append(k.Text); continue;
             }
             if (k.Quoted) { sb.Append('"').Append(k.Text).Append('"'); continue; }
@@ -274,8 +274,8 @@ public static class TSql
             {
                 int close = Close(t, i + 1);
                 var args = SplitArgs(t, i + 2, close).Select(a => Translate(a, funcs)).ToList();
-                var body = fn.Expr.Select(x => x.Kind == K.Var && fn.Params.IndexOf(x.Text.ToLowerInvariant()) is int pi && pi >= 0
-                                                ? new Tok(K.Raw, "(" + args[pi] + ")") : x).ToList();
+                var body = fn.Expr.Select(x => x.Kind == TokKind.Var && fn.Params.IndexOf(x.Text.ToLowerInvariant()) is int pi && pi >= 0
+                                                ? new Tok(TokKind.Raw, "(" + args[pi] + ")") : x).ToList();
                 sb.Append('(').Append(Translate(body, funcs)).Append(')');
                 i = close; continue;
             }
@@ -319,7 +319,7 @@ public static class TSql
         foreach (var col in SplitArgs(t, open + 1, close))
         {
             if (col.Any(x => x.Is("IDENTITY"))) { cols.Add($"\"{col[0].Text}\" INTEGER PRIMARY KEY AUTOINCREMENT"); continue; }
-            var c = col.Select(x => x.Is("MAX") ? new Tok(K.Num, "-1") : x).ToList();
+            var c = col.Select(x => x.Is("MAX") ? new Tok(TokKind.Num, "-1") : x).ToList();
             cols.Add(Translate(c, new()));
         }
         return $"CREATE TABLE IF NOT EXISTS {name} ({string.Join(", ", cols)})";
@@ -330,13 +330,13 @@ public static class TSql
         var r = new Routine();
         int i = 2;
         var nameToks = new List<Tok>();
-        while (i < t.Count && !t[i].IsOp("(") && t[i].Kind != K.Var && !t[i].Is("AS")) nameToks.Add(t[i++]);
+        while (i < t.Count && !t[i].IsOp("(") && t[i].Kind != TokKind.Var && !t[i].Is("AS")) nameToks.Add(t[i++]);
         r.Name = nameToks.Last().Text;
         int d = 0;
         for (; i < t.Count; i++)
         {
             if (t[i].IsOp("(")) d++; else if (t[i].IsOp(")")) d--;
-            else if (t[i].Kind == K.Var && d <= 1) r.Params.Add(t[i].Text.ToLowerInvariant());
+            else if (t[i].Kind == TokKind.Var && d <= 1) r.Params.Add(t[i].Text.ToLowerInvariant());
             else if (d == 0 && t[i].Is("AS")) break;
         }
         var body = t.GetRange(i + 1, t.Count - i - 1);
@@ -411,7 +411,7 @@ public sealed class Engine
         var t = s.Tokens;
         if (t.Count == 0) return;
         if (t[0].Is("CREATE") && t.Count > 1 && t[1].Is("TABLE")) { Query(TSql.CreateTable(t), pars); return; }
-        if (t[0].Is("SET") && t.Count > 1 && t[1].Kind == K.Ident) return;   // SET NOCOUNT ON and other session options
+        if (t[0].Is("SET") && t.Count > 1 && t[1].Kind == TokKind.Ident) return;   // SET NOCOUNT ON and other session options
         if (t[0].Is("ALTER") && t.Count > 4 && t[1].Is("INDEX"))
         {
             int on = t.FindIndex(x => x.Is("ON"));
@@ -429,7 +429,7 @@ public sealed class Engine
     {
         int eq = t.FindIndex(x => x.IsOp("="));
         var src = t[eq + 1];
-        string path = src.Kind == K.Var ? Convert.ToString(pars[src.Text.ToLowerInvariant()]) : src.Text;
+        string path = src.Kind == TokKind.Var ? Convert.ToString(pars[src.Text.ToLowerInvariant()]) : src.Text;
         string unix = Regex.Replace(path, @"^[A-Za-z]:", "");
         unix = "/" + string.Join('/', unix.Split('\\', '/').Where(x => x.Length > 0));
         try

@@ -40,13 +40,13 @@ public sealed class TdsWriter
         B(0xAA); U16(e.Length); Bytes(e.ToArray());
     }
 
-    enum T { Int, BigInt, Bit, Dec, Date, Str, Max, Bin }
+    enum ColType { Int, BigInt, Bit, Dec, Date, Str, Max, Bin }
 
     /// <summary>COLMETADATA and ROW tokens. A column's type comes from its declared type, else from its values.</summary>
     public void ResultSet(Result r)
     {
         int n = r.Names.Count;
-        var types = new T[n]; var scales = new byte[n];
+        var types = new ColType[n]; var scales = new byte[n];
         for (int c = 0; c < n; c++) (types[c], scales[c]) = Pick(r.DeclTypes[c], r.Rows.Select(x => x[c]).Where(v => v != null).ToList());
         B(0x81); U16(n);
         for (int c = 0; c < n; c++)
@@ -54,14 +54,14 @@ public sealed class TdsWriter
             I32(0); U16(0x0001 | 0x0008);
             switch (types[c])
             {
-                case T.Int: B(0x26); B(4); break;
-                case T.BigInt: B(0x26); B(8); break;
-                case T.Bit: B(0x68); B(1); break;
-                case T.Dec: B(0x6A); B(17); B(38); B(scales[c]); break;
-                case T.Date: B(0x6F); B(8); break;
-                case T.Str: B(0xE7); U16(8000); Bytes(Collation); break;
-                case T.Max: B(0xE7); U16(0xFFFF); Bytes(Collation); break;
-                case T.Bin: B(0xA5); U16(8000); break;
+                case ColType.Int: B(0x26); B(4); break;
+                case ColType.BigInt: B(0x26); B(8); break;
+                case ColType.Bit: B(0x68); B(1); break;
+                case ColType.Dec: B(0x6A); B(17); B(38); B(scales[c]); break;
+                case ColType.Date: B(0x6F); B(8); break;
+                case ColType.Str: B(0xE7); U16(8000); Bytes(Collation); break;
+                case ColType.Max: B(0xE7); U16(0xFFFF); Bytes(Collation); break;
+                case ColType.Bin: B(0xA5); U16(8000); break;
             }
             BVarChar(r.Names[c]);
         }
@@ -72,46 +72,46 @@ public sealed class TdsWriter
         }
     }
 
-    static (T, byte) Pick(string decl, List<object> vals)
+    static (ColType, byte) Pick(string decl, List<object> vals)
     {
         string d = (decl ?? "").ToUpperInvariant();
-        if (d is "INT" or "SMALLINT" or "TINYINT") return (T.Int, 0);
-        if (d == "BIGINT") return (T.BigInt, 0);
-        if (d == "BIT") return (T.Bit, 0);
-        if (d is "DATETIME" or "DATE" or "DATETIME2" or "SMALLDATETIME") return (T.Date, 0);
+        if (d is "INT" or "SMALLINT" or "TINYINT") return (ColType.Int, 0);
+        if (d == "BIGINT") return (ColType.BigInt, 0);
+        if (d == "BIT") return (ColType.Bit, 0);
+        if (d is "DATETIME" or "DATE" or "DATETIME2" or "SMALLDATETIME") return (ColType.Date, 0);
         if (d is "DECIMAL" or "NUMERIC" or "MONEY" or "FLOAT" || vals.Any(v => v is double))
         {
-            if (vals.All(v => v is long or double)) return (T.Dec, (byte)vals.Select(v => Scale(ToDec(v))).DefaultIfEmpty(0).Max());
+            if (vals.All(v => v is long or double)) return (ColType.Dec, (byte)vals.Select(v => Scale(ToDec(v))).DefaultIfEmpty(0).Max());
         }
         if (vals.Count > 0 && vals.All(v => v is long))
-            return vals.All(v => (long)v is >= int.MinValue and <= int.MaxValue) ? (T.Int, (byte)0) : (T.BigInt, (byte)0);
-        if (vals.Any(v => v is byte[])) return (T.Bin, 0);
+            return vals.All(v => (long)v is >= int.MinValue and <= int.MaxValue) ? (ColType.Int, (byte)0) : (ColType.BigInt, (byte)0);
+        if (vals.Any(v => v is byte[])) return (ColType.Bin, 0);
         if (d is not ("NVARCHAR" or "VARCHAR" or "NCHAR" or "CHAR" or "NTEXT" or "TEXT")
-            && vals.Count > 0 && vals.All(v => v is string s && TSql.DateText.IsMatch(s))) return (T.Date, 0);
-        return vals.Any(v => Convert.ToString(v, CultureInfo.InvariantCulture).Length > 4000) ? (T.Max, (byte)0) : (T.Str, (byte)0);
+            && vals.Count > 0 && vals.All(v => v is string s && TSql.DateText.IsMatch(s))) return (ColType.Date, 0);
+        return vals.Any(v => Convert.ToString(v, CultureInfo.InvariantCulture).Length > 4000) ? (ColType.Max, (byte)0) : (ColType.Str, (byte)0);
     }
 
     static decimal ToDec(object v) => v is double f ? Math.Round((decimal)f, 6) : Convert.ToDecimal(v, CultureInfo.InvariantCulture);
     static int Scale(decimal d) => (decimal.GetBits(d / 1.000000000000000000000000000000000m)[3] >> 16) & 0xFF;
 
-    void Value(T t, byte scale, object v)
+    void Value(ColType t, byte scale, object v)
     {
         if (v == null)
         {
             switch (t)
             {
-                case T.Str: case T.Bin: U16(0xFFFF); break;
-                case T.Max: I64(-1); break;
+                case ColType.Str: case ColType.Bin: U16(0xFFFF); break;
+                case ColType.Max: I64(-1); break;
                 default: B(0); break;
             }
             return;
         }
         switch (t)
         {
-            case T.Int: B(4); I32(Convert.ToInt32(v, CultureInfo.InvariantCulture)); break;
-            case T.BigInt: B(8); I64(Convert.ToInt64(v, CultureInfo.InvariantCulture)); break;
-            case T.Bit: B(1); B((byte)(Convert.ToDouble(v, CultureInfo.InvariantCulture) != 0 ? 1 : 0)); break;
-            case T.Dec:
+            case ColType.Int: B(4); I32(Convert.ToInt32(v, CultureInfo.InvariantCulture)); break;
+            case ColType.BigInt: B(8); I64(Convert.ToInt64(v, CultureInfo.InvariantCulture)); break;
+            case ColType.Bit: B(1); B((byte)(Convert.ToDouble(v, CultureInfo.InvariantCulture) != 0 ? 1 : 0)); break;
+            case ColType.Dec:
             {
                 decimal m = Math.Round(ToDec(v), scale);
                 var big = new BigInteger(Math.Abs(m) * (decimal)Math.Pow(10, scale));
@@ -120,7 +120,7 @@ public sealed class TdsWriter
                 var buf = new byte[16]; Array.Copy(mag, buf, Math.Min(mag.Length, 16)); Bytes(buf);
                 break;
             }
-            case T.Date:
+            case ColType.Date:
             {
                 var dt = v is string s ? DateTime.Parse(TSql.CanonText(s) ?? s, CultureInfo.InvariantCulture) : Convert.ToDateTime(v, CultureInfo.InvariantCulture);
                 var days = (dt.Date - new DateTime(1900, 1, 1)).Days;
@@ -128,17 +128,17 @@ public sealed class TdsWriter
                 B(8); I32(days); Bytes(BitConverter.GetBytes(ticks));
                 break;
             }
-            case T.Str:
+            case ColType.Str:
             {
                 var b = Encoding.Unicode.GetBytes(Convert.ToString(v, CultureInfo.InvariantCulture));
                 U16(b.Length); Bytes(b); break;
             }
-            case T.Max:
+            case ColType.Max:
             {
                 var b = Encoding.Unicode.GetBytes(Convert.ToString(v, CultureInfo.InvariantCulture));
                 I64(b.Length); if (b.Length > 0) { I32(b.Length); Bytes(b); } I32(0); break;
             }
-            case T.Bin: { var b = (byte[])v; U16(b.Length); Bytes(b); break; }
+            case ColType.Bin: { var b = (byte[])v; U16(b.Length); Bytes(b); break; }
         }
     }
 }
