@@ -6,7 +6,7 @@ using Xunit;
 
 namespace ZalsaTix.Tests
 {
-    /// <summary>The library's data jobs on the SQL Server stand-in: lookups, lists, writes and deletes.</summary>
+    /// <summary>The library's data access on the SQL Server stand-in: lookups, lists, writes and deletes.</summary>
     public class VeriTests
     {
         readonly System.Data.SqlClient.SqlConnection con = Ortam.Con();
